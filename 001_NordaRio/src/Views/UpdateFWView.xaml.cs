@@ -1,3 +1,4 @@
+using AnalyseFWResourceTool.Utility;
 using NordaRio.Utility;
 using System;
 using System.ComponentModel;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Resources;
 
@@ -180,6 +181,51 @@ namespace AnalyseFWResourceTool.Utility
                 strver = rs.GetObject("FlashFWVer" + devidx).ToString();
 
             return strver;
+        }
+
+        /// <summary>
+        /// Firmware version read back from the device after an update.
+        /// </summary>
+        public string ActDevFWVer { get; set; }
+
+        /// <summary>
+        /// The read-back version compared with the package's; below 0 means older.
+        /// </summary>
+        public int DevSameVer { get; set; }
+
+        /// <summary>
+        /// Key of a value the updater reads: the bare key without DeviceNum, whatever the index;
+        /// with DeviceNum the 1-based index, where an index below 1 (the updater keeps -1) means
+        /// device 1.
+        /// </summary>
+        private string DevKey(string key, int devidx)
+        {
+            if (supportdevnum == 0)
+                return key;
+            return key + (devidx < 1 ? 1 : devidx);
+        }
+
+        public float GetBLVer(int devidx)
+        {
+            return Convert.ToSingle(rs.GetObject(DevKey("BLVer", devidx)), CultureInfo.InvariantCulture);
+        }
+
+        public int GetDevFWType(int devidx)
+        {
+            return Convert.ToInt32(rs.GetObject(DevKey("DevFWType", devidx)));
+        }
+
+        public uint GetDevFWLineNum(int devidx)
+        {
+            return Convert.ToUInt32(rs.GetObject(DevKey("DevFWLineNum", devidx)));
+        }
+
+        /// <summary>
+        /// One line of the Intel HEX image, e.g. "DevFWLine_0" or "DevFWLine2_0".
+        /// </summary>
+        public string GetDevFWLine(int devidx, int line)
+        {
+            return rs.GetObject(DevKey("DevFWLine", devidx) + "_" + line).ToString();
         }
 
         /// <summary>
