@@ -59,7 +59,7 @@ namespace NordaRio.Utility
             public short dbcc_name;
         }
 
-        [DllImport("user32.dll", SetLastError = true)]
+        [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         private static extern IntPtr RegisterDeviceNotification(IntPtr hRecipient, ref DEV_BROADCAST_DEVICEINTERFACE notificationFilter, int flags);
 
         [DllImport("user32.dll", SetLastError = true)]
