@@ -2,12 +2,22 @@
 // which can't be had here. It keeps simulated attached devices instead of talking to hardware:
 // each has a VID, a PID, a pair ID, a paired flag, a firmware version and flash memory. Attach and
 // Detach plug one in or out; at start the devices listed in NORDARIO_DEVICES (such as
-// "1532:00FD,1532:007D") are attached, so the program can be tried without hardware.
+// "1532:00FD,1532:007D") are attached, so the program can be tried without hardware. When
+// NORDARIO_DEVICES is the path of a file, the list is read from it and the file is watched:
+// adding an entry plugs a device in, removing it unplugs it.
+// On Windows it also does what the system does when a device re-enumerates: each VID/PID that
+// goes or comes while the program runs (plugging in or out, entering or leaving update mode) is
+// sent to the process's top-level windows as WM_DEVICECHANGE, removal before arrival.
 // Calls return 2 for success, as the library does.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
+using System.Threading.Tasks;
+using static NordaRio.Utility.DeviceListener;
 
 namespace NordaRio.Utility
 {
@@ -18,6 +28,17 @@ namespace NordaRio.Utility
         /// PID under which a receiver shows up while it is in update (bootloader) mode.
         /// </summary>
         public const uint BL_PID = 0x110E;
+
+        private delegate bool EnumWindowsProc(IntPtr hwnd, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        private static extern bool EnumWindows(EnumWindowsProc enumFunc, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        private static extern uint GetWindowThreadProcessId(IntPtr hwnd, out uint processId);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        private static extern IntPtr SendMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam);
 
         public class SimulatedDevice
         {
@@ -40,18 +61,176 @@ namespace NordaRio.Utility
         private readonly Dictionary<IntPtr, SimulatedDevice> _handles = new Dictionary<IntPtr, SimulatedDevice>();
         private int _nextHandle = 0;
         private int _nextPairId = 0;
+        /// <summary>
+        /// The physical device behind each entry of NORDARIO_DEVICES, by its text and how often
+        /// that text came before it, such as "1532:00FD#0"; kept while it is unplugged.
+        /// </summary>
+        private readonly Dictionary<string, SimulatedDevice> _listed = new Dictionary<string, SimulatedDevice>();
+        private string _listFile;
+        private string _listText;
+        private Timer _listWatch;
+        /// <summary>
+        /// Device-change messages, sent one after another off the callers' threads.
+        /// </summary>
+        private Task _messages = Task.CompletedTask;
+        /// <summary>
+        /// False while the start list is attached: no window exists yet to be told.
+        /// </summary>
+        private bool _running;
 
         public DeviceInterface()
         {
             string devices = Environment.GetEnvironmentVariable("NORDARIO_DEVICES");
-            if (string.IsNullOrEmpty(devices))
+            if (!string.IsNullOrEmpty(devices) && File.Exists(devices))
+            {
+                _listFile = devices;
+                PlugListed(File.ReadAllText(devices));
+                _listWatch = new Timer(WatchList, null, 500, 500);
+            }
+            else if (!string.IsNullOrEmpty(devices))
+            {
+                PlugListed(devices);
+            }
+            _running = true;
+        }
+
+        /// <summary>
+        /// Plugs in the devices whose entries are in list (separated by commas or new lines) and
+        /// unplugs those whose entries are gone. A device plugged in again comes back as it was,
+        /// and reads as paired: the wireless steps have the user put the device into pairing mode
+        /// before the receiver goes back in.
+        /// </summary>
+        private void PlugListed(string list)
+        {
+            lock (_attached)
+            {
+                List<string> keys = new List<string>();
+                foreach (string entry in list.Split(new[] { ',', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string name = entry.Trim().ToUpperInvariant();
+                    if (name.Length > 0)
+                    {
+                        keys.Add(name + "#" + keys.Count(key => key.StartsWith(name + "#")));
+                    }
+                }
+                foreach (KeyValuePair<string, SimulatedDevice> listed in _listed.Where(entry => !keys.Contains(entry.Key)))
+                {
+                    Detach(listed.Value);
+                }
+                foreach (string key in keys)
+                {
+                    SimulatedDevice device;
+                    if (!_listed.TryGetValue(key, out device))
+                    {
+                        string[] ids = key.Split(':', '#');
+                        _listed[key] = Attach(Convert.ToUInt32(ids[0], 16), Convert.ToUInt32(ids[1], 16));
+                    }
+                    else if (!_attached.Contains(device))
+                    {
+                        device.Paired = true;
+                        _attached.Add(device);
+                        Notify(DBT_DEVICEARRIVAL, device);
+                    }
+                }
+                _listText = list;
+            }
+        }
+
+        private void WatchList(object state)
+        {
+            try
+            {
+                string list = File.ReadAllText(_listFile);
+                if (list != _listText)
+                {
+                    PlugListed(list);
+                }
+            }
+            catch (Exception e)
+            {
+                // The file may be in the middle of being saved: it is read again at the next look.
+                Trace.WriteLine("DeviceInterface stand-in: " + _listFile + ": " + e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Queues the message Windows sends when the device's current VID/PID arrives or is
+        /// removed. Only on Windows and once the start list is attached.
+        /// </summary>
+        private void Notify(int eventType, SimulatedDevice device)
+        {
+            if (!_running || Environment.OSVersion.Platform != PlatformID.Win32NT)
             {
                 return;
             }
-            foreach (string device in devices.Split(','))
+            string devicePath = string.Format("\\\\?\\USB#VID_{0:X4}&PID_{1:X4}#1#{{{2}}}", device.Vid, device.Pid, GUID_DEVINTERFACE_USB_DEVICE);
+            lock (_attached)
             {
-                string[] ids = device.Trim().Split(':');
-                Attach(Convert.ToUInt32(ids[0], 16), Convert.ToUInt32(ids[1], 16));
+                // Re-enumeration takes a moment, and the windows call back into the device from
+                // their handlers, so each message goes after a pause, off the caller's thread.
+                _messages = _messages.ContinueWith(previous =>
+                {
+                    Thread.Sleep(300);
+                    SendDeviceChange(eventType, devicePath);
+                }, TaskScheduler.Default);
+            }
+        }
+
+        /// <summary>
+        /// Sends WM_DEVICECHANGE with a DEV_BROADCAST_DEVICEINTERFACE for devicePath to each
+        /// top-level window of this process.
+        /// </summary>
+        private static void SendDeviceChange(int eventType, string devicePath)
+        {
+            uint processId = (uint)Process.GetCurrentProcess().Id;
+            List<IntPtr> windows = new List<IntPtr>();
+            EnumWindows((hwnd, lParam) =>
+            {
+                uint owner;
+                GetWindowThreadProcessId(hwnd, out owner);
+                if (owner == processId)
+                {
+                    windows.Add(hwnd);
+                }
+                return true;
+            }, IntPtr.Zero);
+
+            char[] name = (devicePath + "\0").ToCharArray();
+            int size = DBCC_NAME_OFFSET + name.Length * 2;
+            IntPtr broadcast = Marshal.AllocHGlobal(size);
+            try
+            {
+                Marshal.WriteInt32(broadcast, 0, size);
+                Marshal.WriteInt32(broadcast, 4, DBT_DEVTYP_DEVICEINTERFACE);
+                Marshal.WriteInt32(broadcast, 8, 0);
+                Marshal.Copy(GUID_DEVINTERFACE_USB_DEVICE.ToByteArray(), 0, IntPtr.Add(broadcast, 12), 16);
+                Marshal.Copy(name, 0, IntPtr.Add(broadcast, DBCC_NAME_OFFSET), name.Length);
+                foreach (IntPtr hwnd in windows)
+                {
+                    SendMessage(hwnd, WM_DEVICECHANGE, new IntPtr(eventType), broadcast);
+                }
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(broadcast);
+            }
+        }
+
+        /// <summary>
+        /// The device goes from its VID/PID and comes back under vid and pid.
+        /// </summary>
+        private void Reenumerate(SimulatedDevice device, uint vid, uint pid)
+        {
+            lock (_attached)
+            {
+                if (device.Vid == vid && device.Pid == pid)
+                {
+                    return;
+                }
+                Notify(DBT_DEVICEREMOVECOMPLETE, device);
+                device.Vid = vid;
+                device.Pid = pid;
+                Notify(DBT_DEVICEARRIVAL, device);
             }
         }
 
@@ -69,6 +248,7 @@ namespace NordaRio.Utility
                     FWVersion = "1.00.00"
                 };
                 _attached.Add(device);
+                Notify(DBT_DEVICEARRIVAL, device);
                 return device;
             }
         }
@@ -77,7 +257,10 @@ namespace NordaRio.Utility
         {
             lock (_attached)
             {
-                _attached.Remove(device);
+                if (_attached.Remove(device))
+                {
+                    Notify(DBT_DEVICEREMOVECOMPLETE, device);
+                }
             }
         }
 
@@ -186,27 +369,50 @@ namespace NordaRio.Utility
             SimulatedDevice device = Device(handle);
             if (device != null)
             {
-                device.Pid = BL_PID;
+                Reenumerate(device, device.Vid, BL_PID);
             }
         }
 
         public void AbortBL(IntPtr handle)
         {
-            LeaveBL(handle);
-        }
-
-        public void ExitBL(IntPtr handle, float blVersion)
-        {
-            LeaveBL(handle);
-        }
-
-        private void LeaveBL(IntPtr handle)
-        {
             SimulatedDevice device = Device(handle);
             if (device != null)
             {
-                device.Pid = device.OwnPid;
+                Reenumerate(device, device.Vid, device.OwnPid);
             }
+        }
+
+        /// <summary>
+        /// The receiver comes back under the VID/PID of the USB device descriptor (0x12, 0x01,
+        /// ..., idVendor and idProduct at offsets 8 and 10) in the firmware it now runs, and keeps
+        /// that PID as its own; with none in flash, under its own PID.
+        /// </summary>
+        public void ExitBL(IntPtr handle, float blVersion)
+        {
+            SimulatedDevice device = Device(handle);
+            if (device == null)
+            {
+                return;
+            }
+            foreach (uint address in device.Flash.Keys.OrderBy(address => address))
+            {
+                if (Read(device, address) == 0x12 && Read(device, address + 1) == 0x01)
+                {
+                    device.OwnPid = (uint)(Read(device, address + 10) | Read(device, address + 11) << 8);
+                    Reenumerate(device, (uint)(Read(device, address + 8) | Read(device, address + 9) << 8), device.OwnPid);
+                    return;
+                }
+            }
+            Reenumerate(device, device.Vid, device.OwnPid);
+        }
+
+        /// <summary>
+        /// An address that was never written, or was erased, reads as 0xFF.
+        /// </summary>
+        private static byte Read(SimulatedDevice device, uint address)
+        {
+            byte value;
+            return device.Flash.TryGetValue(address, out value) ? value : (byte)0xFF;
         }
 
         public int EraseFW(IntPtr handle, uint startAddress, uint endAddress)
@@ -246,8 +452,7 @@ namespace NordaRio.Utility
             }
             for (int i = 0; i < length; i++)
             {
-                byte value;
-                data[i] = device.Flash.TryGetValue(address + (uint)i, out value) ? value : (byte)0xFF;
+                data[i] = Read(device, address + (uint)i);
             }
             return SUCCESS;
         }

@@ -37,17 +37,18 @@ namespace NordaRio.Utility
     /// </summary>
     public class DeviceListener
     {
-        private const int WM_DEVICECHANGE = 0x0219;
-        private const int DBT_DEVICEARRIVAL = 0x8000;
-        private const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
-        private const int DBT_DEVTYP_DEVICEINTERFACE = 5;
+        // Internal: the device stand-in sends its messages with the same values and layout.
+        internal const int WM_DEVICECHANGE = 0x0219;
+        internal const int DBT_DEVICEARRIVAL = 0x8000;
+        internal const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
+        internal const int DBT_DEVTYP_DEVICEINTERFACE = 5;
         private const int DEVICE_NOTIFY_WINDOW_HANDLE = 0;
         /// <summary>
         /// Offset of dbcc_name in DEV_BROADCAST_DEVICEINTERFACE: size, device type, reserved, then
         /// the 16-byte class GUID.
         /// </summary>
-        private const int DBCC_NAME_OFFSET = 28;
-        private static readonly Guid GUID_DEVINTERFACE_USB_DEVICE = new Guid("A5DCBF10-6530-11D2-901F-00C04FB951ED");
+        internal const int DBCC_NAME_OFFSET = 28;
+        internal static readonly Guid GUID_DEVINTERFACE_USB_DEVICE = new Guid("A5DCBF10-6530-11D2-901F-00C04FB951ED");
 
         [StructLayout(LayoutKind.Sequential)]
         private struct DEV_BROADCAST_DEVICEINTERFACE
