@@ -81,7 +81,7 @@ namespace NordaRio.Utility
         public DeviceInterface()
         {
             string devices = Environment.GetEnvironmentVariable("NORDARIO_DEVICES");
-            if (!string.IsNullOrEmpty(devices) && File.Exists(devices))
+            if (File.Exists(devices))
             {
                 _listFile = devices;
                 PlugListed(File.ReadAllText(devices));
