@@ -47,7 +47,14 @@ namespace NordaRio.Utility
             /// The PID it answers to now: its own, or BL_PID while in update mode.
             /// </summary>
             public uint Pid { get; set; }
+            /// <summary>
+            /// The PID it runs as outside update mode; ExitBL takes it from the firmware it now runs.
+            /// </summary>
             public uint OwnPid { get; set; }
+            /// <summary>
+            /// The PID it was attached with, the one its update mode answers to, whatever it runs.
+            /// </summary>
+            public uint AttachedPid { get; set; }
             public byte[] PairId { get; set; }
             public bool Paired { get; set; }
             public string FWVersion { get; set; }
@@ -244,6 +251,7 @@ namespace NordaRio.Utility
                     Vid = vid,
                     Pid = pid,
                     OwnPid = pid,
+                    AttachedPid = pid,
                     PairId = new byte[] { (byte)(pid >> 8), (byte)pid, (byte)(_nextPairId >> 8), (byte)_nextPairId, 0, 0 },
                     FWVersion = "1.00.00"
                 };
@@ -294,14 +302,14 @@ namespace NordaRio.Utility
         }
 
         /// <summary>
-        /// A receiver in update mode opens only for productPid equal to the PID it had before.
+        /// A receiver in update mode opens only for productPid equal to the PID it was attached with.
         /// </summary>
         public IntPtr OpenDev(uint vid, uint pid, ushort productPid, float timeout, int commandLength, int packetLength, int pipe, int key)
         {
             lock (_attached)
             {
                 SimulatedDevice device = Find(vid, pid);
-                if (device == null || (device.Pid == BL_PID && device.OwnPid != productPid))
+                if (device == null || (device.Pid == BL_PID && device.AttachedPid != productPid))
                 {
                     return IntPtr.Zero;
                 }
@@ -362,7 +370,7 @@ namespace NordaRio.Utility
         }
 
         /// <summary>
-        /// The receiver re-enumerates as 1532:110E, in update mode for its own PID.
+        /// The receiver re-enumerates as 1532:110E, in update mode for the PID it was attached with.
         /// </summary>
         public void EnterDevMode(IntPtr handle, int mode)
         {
@@ -384,8 +392,8 @@ namespace NordaRio.Utility
 
         /// <summary>
         /// The receiver comes back under the VID/PID of the USB device descriptor (0x12, 0x01,
-        /// ..., idVendor and idProduct at offsets 8 and 10) in the firmware it now runs, and keeps
-        /// that PID as its own; with none in flash, under its own PID.
+        /// ..., idVendor and idProduct at offsets 8 and 10) in the firmware it now runs, and runs as
+        /// that PID from then on; with none in flash, under the PID it ran as before.
         /// </summary>
         public void ExitBL(IntPtr handle, float blVersion)
         {
