@@ -80,6 +80,9 @@ namespace Program.Tests
             Assert.Equal((int)eDevType.Dongle, info.GetDevType(1));
             Assert.Equal("1.00.00", info.GetDevFWVer(1));
             Assert.False(info.IsUpdateFlashFW(1));
+            // A negative index, as a new instance's CurDevIndex, reads the bare keys too.
+            Assert.Equal(new[] { "00FD", "RECEIVER" }, new[] { info.GetPID(-1), info.GetProductName(-1) });
+            Assert.Equal((int)eDevType.Dongle, info.GetDevType(-1));
         }
 
         [Fact]

@@ -30,7 +30,8 @@ namespace AnalyseFWResourceTool
         private void Btn_SelectFile_Click(object sender, RoutedEventArgs e)
         {
             // Only the path is taken from the dialog; the file is read by UpdateInfo, and a file
-            // that is not a valid resources file makes that constructor throw here.
+            // that is not a valid resources file, or lacks a key the grid shows, is reported in a
+            // message box.
             OpenFileDialog dialog = new OpenFileDialog();
 
             dialog.Filter = "Resources files(*.resources)|*.resources";
@@ -40,10 +41,17 @@ namespace AnalyseFWResourceTool
             if (dialog.ShowDialog() == true)
             {
                 textbox_Path.Text = dialog.FileName;
-                _updateInfo = new UpdateInfo(dialog.FileName);
-                // Analyse ignores isAuto; it only fills the grid while CurDevIndex is still
-                // negative, which holds for the new instance created just above.
-                Analyse(true);
+                try
+                {
+                    _updateInfo = new UpdateInfo(dialog.FileName);
+                    // Analyse ignores isAuto; it only fills the grid while CurDevIndex is still
+                    // negative, which holds for the new instance created just above.
+                    Analyse(true);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, dialog.Title);
+                }
             }
         }
 

@@ -104,8 +104,8 @@ namespace AnalyseFWResourceTool.Utility
         public string GetPID(int devidx)
         {
             string pid = "";
-            // A negative index reads device 1 even when DeviceNum is absent.
-            if (devidx < 0)
+            // With DeviceNum a negative index reads device 1; without it the bare key is read.
+            if (devidx < 0 && supportdevnum != 0)
                 pid = rs.GetObject("PID" + 1).ToString();
             else if (supportdevnum == 0)
                 pid = rs.GetObject("PID").ToString();
@@ -117,7 +117,7 @@ namespace AnalyseFWResourceTool.Utility
         public string GetProductName(int devidx)
         {
             string prdName = "";
-            if (devidx < 0)
+            if (devidx < 0 && supportdevnum != 0)
                 prdName = rs.GetObject("ProductName" + 1).ToString();
             else if (supportdevnum == 0)
                 prdName = rs.GetObject("ProductName").ToString();
@@ -234,7 +234,7 @@ namespace AnalyseFWResourceTool.Utility
         public int GetDevType(int devidx)
         {
             int iType = 0;
-            if (devidx < 0)
+            if (devidx < 0 && supportdevnum != 0)
                 iType = Convert.ToInt32(rs.GetObject("DevType" + 1));
             else if (supportdevnum == 0)
                 iType = Convert.ToInt32(rs.GetObject("DevType"));
