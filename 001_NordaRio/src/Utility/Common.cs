@@ -181,7 +181,7 @@ namespace NordaRio.Utility
                     Array.Clear(cancelNeedVerifyCmd, 0, cancelNeedVerifyCmd.Length);
                     cancelNeedVerifyCmd[0] = 0x05;
                     cancelNeedVerifyCmd[1] = 0x00;
-                    if (_device.SendCommand(handle, 0, 0, checkNeed, 0, 0, 0x6, 10, 200, cancelNeedVerifyCmd, cancelNeedVerifyCmd) == 2)
+                    if (_device.SendCommand(handle, 0, 0, checkNeed, 0, 0, 2, 10, 200, cancelNeedVerifyCmd, cancelNeedVerifyCmd) == 2)
                     {
                         haveCheckNoNeedVerify = true;
                         break;

@@ -144,7 +144,7 @@ namespace NordaRio.Views
             else if (_productName == StrResource.viperV3HyperSpeed)
             {
                 image_dev.Source = new BitmapImage(new Uri("/Images/ViperV3HyperSpeed.png", UriKind.Relative));
-                _updaterHyperlink = "http://downloads.vendor.example/drivers//ViperV3HyperSpeed//win//ViperV3HyperSpeed_00B8_FirmwareUpdater_v2.00.01_r1.exe";
+                _updaterHyperlink = "https://downloads.vendor.example/drivers//ViperV3HyperSpeed//win//ViperV3HyperSpeed_00B8_FirmwareUpdater_v2.00.01_r1.exe";
             }
             else if (_productName == StrResource.basiliskXHyperSpeed)
             {

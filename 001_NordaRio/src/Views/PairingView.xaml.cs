@@ -343,7 +343,7 @@ namespace NordaRio.Views
             {
                 e.Result = Common.WiredPairing(_currentDongle, _currentDevice, _deviceInfo.DeviceSolution);
             }
-            else if (_deviceInfo.DeviceSolution == DeviceSolution.WirelessMouse)
+            else if (_deviceInfo.DeviceSolution == DeviceSolution.WirelessMouse || _deviceInfo.DeviceSolution == DeviceSolution.WirelessKeyboard)
             {
                 e.Result = Common.WirelessPairing(_currentDongle);
             }

@@ -306,6 +306,7 @@ namespace NordaRio.Views {
                     if (ptrDev != IntPtr.Zero) {
                         Common.CurrentGenericDongleStatus = GenericDongleStatus.CheckedNull;
                         Common._device.AbortBL(ptrDev);
+                        Common._device.CloseDev(ptrDev);
                         break;
                     } else {
                         System.Threading.Thread.Sleep(300);
@@ -413,6 +414,7 @@ namespace NordaRio.Views {
                 Common.CurrentDevice = _currentDevice;
                 Common.CurrentGenericDongleStatus = GenericDongleStatus.CheckedNull;
                 Common._device.AbortBL(ptrDev);
+                Common._device.CloseDev(ptrDev);
                 return true;
             } else {
                 return false;

@@ -127,15 +127,15 @@ namespace NordaRio.Views
 
         protected override void OnGotFocus(RoutedEventArgs e)
         {
-            // Focus and hover share the highlighted background. Losing either one restores the
-            // plain background, even while the other still applies.
+            // Focus and hover share the highlighted background. Losing one restores the plain
+            // background only when the other no longer applies.
             this.svg_backSvg.Source = new Uri("/Images/DevBackgroundFocused.svg", UriKind.Relative);
             base.OnGotFocus(e);
         }
 
         protected override void OnLostFocus(RoutedEventArgs e)
         {
-            this.svg_backSvg.Source = new Uri("/Images/DevBackground.svg", UriKind.Relative);
+            this.svg_backSvg.Source = new Uri(this.IsMouseOver ? "/Images/DevBackgroundFocused.svg" : "/Images/DevBackground.svg", UriKind.Relative);
             base.OnLostFocus(e);
         }
 
@@ -147,7 +147,7 @@ namespace NordaRio.Views
 
         protected override void OnMouseLeave(MouseEventArgs e)
         {
-            this.svg_backSvg.Source = new Uri("/Images/DevBackground.svg", UriKind.Relative);
+            this.svg_backSvg.Source = new Uri(this.IsFocused ? "/Images/DevBackgroundFocused.svg" : "/Images/DevBackground.svg", UriKind.Relative);
             base.OnMouseLeave(e);
         }
     }

@@ -373,7 +373,7 @@ namespace NordaRio.Views
             _processFWDataWorker.ReportProgress(0, eState.STATE_PROCESSING_DATA); //需要有两个参数
 
             // Only bootloader versions other than 1.0 with firmware type 2 build FW.bin. In any
-            // other case e.Result stays null, and the completed handler then casts null to eState.
+            // other case e.Result stays null, and the completed handler starts no further step.
             if (devBLVer != 1.0f)
             {
                 if (flag == 2)  //AS
@@ -405,6 +405,8 @@ namespace NordaRio.Views
                             MessageBox.Show("Hex File was corrupt!");
                             _processFWDataWorker.ReportProgress(0, eState.STATE_PROCESSINGDATA_FAIL);
                             e.Result = eState.STATE_PROCESSINGDATA_FAIL;
+                            bWriter.Close();
+                            fStream.Close();
                             return;
                         }
                         {
@@ -545,15 +547,15 @@ namespace NordaRio.Views
 
         private void ProcessFWDataWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // This casts e.Result directly, so a DoWork that leaves it null throws here.
-            if ((eState)e.Result == eState.STATE_PROCESSING_DATA_PASS)
+            // A null e.Result matches neither state.
+            if (e.Result is eState.STATE_PROCESSING_DATA_PASS)
             {
                 if (!_eraseFlashWorker.IsBusy)
                 {
                     _eraseFlashWorker.RunWorkerAsync();
                 }
             }
-            else if ((eState)e.Result == eState.STATE_PROCESSINGDATA_FAIL)
+            else if (e.Result is eState.STATE_PROCESSINGDATA_FAIL)
             {
                 MessageBox.Show("FW Data Corrupt!");
             }
