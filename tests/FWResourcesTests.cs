@@ -14,7 +14,7 @@ namespace Program.Tests
             DirectoryInfo testOutput = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
             string configuration = testOutput.Parent.Name;
             string folder = Path.Combine(testOutput.Parent.Parent.Parent.Parent.FullName,
-                "001_NordaRio", "src", "bin", configuration, "net48", "FWResources");
+                "NordaRio", "bin", configuration, "net48", "FWResources");
 
             string[] packages = Directory.GetFiles(folder, "*.resources");
 
