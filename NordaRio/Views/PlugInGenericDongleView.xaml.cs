@@ -260,7 +260,7 @@ namespace NordaRio.Views {
                 ptrDev = Common._device.OpenDev(
                     Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strVID, 16),
                     Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strPID, 16),
-                    Convert.ToUInt16("00FD", 16),
+                    Convert.ToUInt16(Common.Generic_Dongle_VidPid.strPID, 16),
                     2.0f, //超时时间
                     12, //命令长度
                     91, //包长
@@ -397,8 +397,7 @@ namespace NordaRio.Views {
         /// is recorded and update mode is aborted.
         /// </summary>
         private bool IsExistInBL(VidPid vidPid) {
-            var ptrDev = IntPtr.Zero;
-            ptrDev = Common._device.OpenDev(
+            var ptrDev = Common._device.OpenDev(
                 Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strVID, 16),
                 Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strPID, 16),
                 Convert.ToUInt16(vidPid.strPID, 16),

@@ -17,8 +17,8 @@ namespace NordaRio.Views
     public partial class SelectDevView : Window
     {
         private string _productName = "";
-        private readonly SolidColorBrush _green = (SolidColorBrush)new BrushConverter().ConvertFrom((string)"#44D62C");
-        private readonly SolidColorBrush _gray = (SolidColorBrush)new BrushConverter().ConvertFrom((string)"#CCCCCC");
+        private readonly SolidColorBrush _green = (SolidColorBrush)new BrushConverter().ConvertFrom("#44D62C");
+        private readonly SolidColorBrush _gray = (SolidColorBrush)new BrushConverter().ConvertFrom("#CCCCCC");
 
         private Dictionary<string, UC_DevClickInfo> _keyboardsNamesDic = new Dictionary<string, UC_DevClickInfo>() {
             #region keyboards

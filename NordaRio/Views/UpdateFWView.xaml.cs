@@ -15,18 +15,6 @@ namespace NordaRio.Views
     /// <summary>
     /// UpdateFWView.xaml 的交互逻辑
     /// </summary>
-
-    using System;
-    using System.ComponentModel;
-    using System.Linq;
-    using System.Threading;
-    using System.Windows;
-    using System.Windows.Input;
-    using System.Windows.Interop;
-    using System.Windows.Threading;
-    using NordaRio.Utility;
-    using System.IO;
-
     public partial class UpdateFWView : Window
     {
         private DeviceListener _devlistener = new DeviceListener();
@@ -206,7 +194,7 @@ namespace NordaRio.Views
                                  (
                                  Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strVID, 16),
                                  Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strPID, 16),
-                                 Convert.ToUInt16("00FD", 16),
+                                 Convert.ToUInt16(Common.Generic_Dongle_VidPid.strPID, 16),
                                  2.0f,
                                  12,
                                  0x5B,
@@ -272,7 +260,7 @@ namespace NordaRio.Views
             {
                 // The hook passes each window message to the listener so device arrival and
                 // removal notifications reach HandleDeviceListenerEvent.
-                source.AddHook((HwndSourceHook)WindowProc);
+                source.AddHook(WindowProc);
             }
             this._devlistener.RaiseDeviceEvent += HandleDeviceListenerEvent;
             //设备通知开始工作 
@@ -363,7 +351,7 @@ namespace NordaRio.Views
 
         private void ProcessFWDataWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            int flag = this._updateInfo.GetDevFWType(this._updateInfo.CurDevIndex);
+            int devFWType = this._updateInfo.GetDevFWType(this._updateInfo.CurDevIndex);
             float devBLVer = this._updateInfo.GetBLVer(this._updateInfo.CurDevIndex);
             uint devLineNum;
             m_fAddressBeginSet = false;
@@ -376,7 +364,7 @@ namespace NordaRio.Views
             // other case e.Result stays null, and the completed handler starts no further step.
             if (devBLVer != 1.0f)
             {
-                if (flag == 2)  //AS
+                if (devFWType == 2)  //AS
                 {
                     FileStream fStream;
                     BinaryWriter bWriter;
@@ -470,7 +458,7 @@ namespace NordaRio.Views
                                         DataIndex = (int)(currentAddress - TmpAddress);
                                         // data512 was reset to 0xFF just above, so each block
                                         // written in this loop is pure fill.
-                                        for (int index_1 = 0; index_1 < DataIndex / 512; index_1++)
+                                        for (int index = 0; index < DataIndex / 512; index++)
                                         {
                                             bWriter.Write(data512);
                                         }
@@ -484,7 +472,7 @@ namespace NordaRio.Views
 
                                 strLen = strLine.Substring(1, 2);
                                 RecLen = Convert.ToInt32(strLen, 16);
-                                for (int index_1 = 0; index_1 < RecLen; index_1++)
+                                for (int index = 0; index < RecLen; index++)
                                 {
                                     // The block is flushed only when a byte has to go into it, so
                                     // a record that ends exactly on a block edge leaves the full
@@ -496,14 +484,14 @@ namespace NordaRio.Views
                                         DataDefault(data512);
 
                                         DataIndex = 0;
-                                        data512[DataIndex] = Convert.ToByte(strLine.Substring(9 + index_1 * 2, 2), 16);
+                                        data512[DataIndex] = Convert.ToByte(strLine.Substring(9 + index * 2, 2), 16);
                                         DataIndex++;
                                         currentAddress++;
                                     }
                                     else
                                     {
                                         currentAddress++;
-                                        data512[DataIndex] = Convert.ToByte(strLine.Substring(9 + index_1 * 2, 2), 16);
+                                        data512[DataIndex] = Convert.ToByte(strLine.Substring(9 + index * 2, 2), 16);
                                         DataIndex++;
                                     }
                                 }
@@ -570,7 +558,7 @@ namespace NordaRio.Views
                                  (
                                  Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strVID, 16),
                                  Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strPID, 16),
-                                 Convert.ToUInt16("00FD", 16),
+                                 Convert.ToUInt16(Common.Generic_Dongle_VidPid.strPID, 16),
                                  this._updateInfo.GetBLVer(this._updateInfo.CurDevIndex),
                                  12,
                                  0x5B,
@@ -642,7 +630,7 @@ namespace NordaRio.Views
                                  (
                                  Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strVID, 16),
                                  Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strPID, 16),
-                                 Convert.ToUInt16("00FD", 16),
+                                 Convert.ToUInt16(Common.Generic_Dongle_VidPid.strPID, 16),
                                  this._updateInfo.GetBLVer(this._updateInfo.CurDevIndex),
                                  12,
                                  0x5B,
@@ -677,11 +665,11 @@ namespace NordaRio.Views
                                puiAddress < fStream.Length;
                                )
                 {
-                    float fProgress = ((float)(UInt32)((puiAddress - (UInt32)FromPosition)) * fProgressStep);
+                    float fProgress = (puiAddress - (UInt32)FromPosition) * fProgressStep;
                     _programFWWorker.ReportProgress((int)(fProgress * 100));
                     // ReadBytes returns fewer than PACKLEN bytes at the end of the file, and the
                     // address then moves on by the number of bytes actually read.
-                    byte[] buf = bReader.ReadBytes((int)Common.PACKLEN);
+                    byte[] buf = bReader.ReadBytes(Common.PACKLEN);
                   
                     // Each chunk is tried up to MAX_RETRY times with a 1 ms delay in between; 2 is
                     // the only status counted as success.
@@ -690,7 +678,7 @@ namespace NordaRio.Views
                         int programStatus = Common._device.ProgramFW(
                                                               devHandle,          //句柄
                                                               (byte)(buf.Length),       //报告长度
-                                                              (UInt32)(Common.StartAddr + puiAddress), //报告的地址
+                                                              Common.StartAddr + puiAddress, //报告的地址
                                                               2,                                // 以什么设备 传输
                                                               buf        //写入的数据                                                   
                                                               );
@@ -765,7 +753,7 @@ namespace NordaRio.Views
                                  (
                                  Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strVID, 16),
                                  Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strPID, 16),
-                                 Convert.ToUInt16("00FD", 16),
+                                 Convert.ToUInt16(Common.Generic_Dongle_VidPid.strPID, 16),
                                  this._updateInfo.GetBLVer(this._updateInfo.CurDevIndex),
                                  12,
                                  0x5B,
@@ -796,9 +784,9 @@ namespace NordaRio.Views
                                puiAddress < fStream.Length;
                                )
                 {
-                    float fProgress = ((float)(UInt32)((puiAddress - (UInt32)FromPosition)) * fProgressStep);
+                    float fProgress = (puiAddress - (UInt32)FromPosition) * fProgressStep;
                     _verifyWorker.ReportProgress((int)(fProgress * 100));
-                    byte[] buf = bReader.ReadBytes((int)Common.PACKLEN);
+                    byte[] buf = bReader.ReadBytes(Common.PACKLEN);
                     // The read-back buffer is sized by the chunk length cast to a byte, which
                     // matches buf.Length only while PACKLEN stays at or below 255.
                     byte[] verifyData = new byte[(byte)buf.Length];
@@ -808,7 +796,7 @@ namespace NordaRio.Views
                         int programStatus = Common._device.VerifyFW(
                                                               devHandle,          //句柄
                                                               (byte)(buf.Length),      //报告长度
-                                                              (UInt32)(Common.StartAddr + puiAddress), //报告的地址
+                                                              Common.StartAddr + puiAddress, //报告的地址
                                                               2,                                // 以什么设备 传输
                                                               verifyData        //读回的数据                                                   
                                                               );
@@ -886,7 +874,7 @@ namespace NordaRio.Views
                                      (
                                      Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strVID, 16),
                                      Convert.ToUInt32(Common.Generic_Dongle_BL_VidPid.strPID, 16),
-                                     Convert.ToUInt16("00FD", 16),
+                                     Convert.ToUInt16(Common.Generic_Dongle_VidPid.strPID, 16),
                                      this._updateInfo.GetBLVer(this._updateInfo.CurDevIndex),
                                      12,
                                      0x5B,
@@ -898,7 +886,7 @@ namespace NordaRio.Views
                     return;
                 }
                 //退出BootLoader操作
-                Common._device.ExitBL(devHandle, (float)this._updateInfo.GetBLVer(this._updateInfo.CurDevIndex));
+                Common._device.ExitBL(devHandle, this._updateInfo.GetBLVer(this._updateInfo.CurDevIndex));
                 Common._device.CloseDev(devHandle);
                 // After this the dongle counts as the current device, and later status checks go
                 // through the OtherDevice path.
