@@ -13,7 +13,7 @@ namespace AnalyseFWResourceTool
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// Shared by the static GetDaviceType, so it always refers to the last file chosen; each
+        /// Shared by the static GetDeviceType, so it always refers to the last file chosen; each
         /// selection replaces it with a fresh instance whose CurDevIndex starts at -1.
         /// </summary>
         public static UpdateInfo _updateInfo = null;
@@ -96,7 +96,7 @@ namespace AnalyseFWResourceTool
                     string strprdname = _updateInfo.GetProductName(_updateInfo.CurDevIndex);
                     Show("Name:", strprdname, 1, i*2-2);
 
-                    string strdevType = GetDaviceType();
+                    string strdevType = GetDeviceType();
                     Show("Devcie Type:", strdevType, 2, i * 2 - 2);
 
                     string strdevfwver = _updateInfo.GetDevFWVer(_updateInfo.CurDevIndex);
@@ -112,9 +112,9 @@ namespace AnalyseFWResourceTool
             }
         }
         /// <summary>
-        /// Get device protocol falg
+        /// Get device protocol flag
         /// </summary>
-        public static string GetDaviceType()
+        public static string GetDeviceType()
         {
             int iDevType;
             // A negative index falls back to device 1, the same way GetPID and GetProductName

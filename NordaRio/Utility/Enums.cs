@@ -7,10 +7,6 @@ namespace NordaRio.Utility
     public enum DeviceSolution
     {
         WiredMouse,
-        /// <summary>
-        /// The name PairingView uses for the cable mice that PairingFactory sets as WiredMouse.
-        /// </summary>
-        DongledMouse = WiredMouse,
         WirelessMouse,
         WiredKeyboard,
         WirelessKeyboard

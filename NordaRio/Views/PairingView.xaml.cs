@@ -57,7 +57,7 @@ namespace NordaRio.Views
         private void UpdateUI()
         {
             bool step1State = false, step2State = false;
-            if (_deviceInfo.DeviceSolution == DeviceSolution.DongledMouse || _deviceInfo.DeviceSolution == DeviceSolution.WiredKeyboard)
+            if (_deviceInfo.DeviceSolution == DeviceSolution.WiredMouse || _deviceInfo.DeviceSolution == DeviceSolution.WiredKeyboard)
             {
                 step1State = _connDongle;
                 _deviceInfo.PairingStepDetailDic[1].HadCompleted = step1State;
@@ -130,7 +130,7 @@ namespace NordaRio.Views
                 _devlistener.AddDevice(_currentDongle);
                 // VID and PID strings are parsed as hexadecimal, so "00A6" becomes 166.
                 _connDongle = Common._device.IsExist(Convert.ToUInt32(_currentDongle.strVID, 16), Convert.ToUInt32(_currentDongle.strPID, 16), null, 1);
-                if (_deviceInfo.DeviceSolution == DeviceSolution.DongledMouse || _deviceInfo.DeviceSolution == DeviceSolution.WiredKeyboard)//DongledMouse和WiredKeyboard需要监听有线设备
+                if (_deviceInfo.DeviceSolution == DeviceSolution.WiredMouse || _deviceInfo.DeviceSolution == DeviceSolution.WiredKeyboard)//WiredMouse和WiredKeyboard需要监听有线设备
                 {
                     this._currentDevice = _deviceInfo.DeviceVidPid;
                     _devlistener.AddDevice(_currentDevice);
@@ -339,7 +339,7 @@ namespace NordaRio.Views
 
         private void PairingWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            if (_deviceInfo.DeviceSolution == DeviceSolution.DongledMouse || _deviceInfo.DeviceSolution == DeviceSolution.WiredKeyboard)
+            if (_deviceInfo.DeviceSolution == DeviceSolution.WiredMouse || _deviceInfo.DeviceSolution == DeviceSolution.WiredKeyboard)
             {
                 e.Result = Common.WiredPairing(_currentDongle, _currentDevice, _deviceInfo.DeviceSolution);
             }
@@ -402,10 +402,10 @@ namespace NordaRio.Views
                     else
                         Common._device.Delay(1000);
                 }
-                // For DongledMouse and WiredKeyboard the device firmware is read from the wired
+                // For WiredMouse and WiredKeyboard the device firmware is read from the wired
                 // device, so the receiver handle is closed and the device is opened in its place.
                 // Other solutions read both versions from the receiver handle.
-                if (_deviceInfo.DeviceSolution == DeviceSolution.DongledMouse || _deviceInfo.DeviceSolution == DeviceSolution.WiredKeyboard) {
+                if (_deviceInfo.DeviceSolution == DeviceSolution.WiredMouse || _deviceInfo.DeviceSolution == DeviceSolution.WiredKeyboard) {
                     Common._device.CloseDev(dongleDevice);
                     retry = 0;
                     while (true)
